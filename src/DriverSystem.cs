@@ -158,6 +158,7 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
+                        return;
                     }
                     break;
                 //Detonate
@@ -190,6 +191,7 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
+                        return;
 
                     }
                     break;
@@ -209,6 +211,7 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
+                        return;
                     }
                     break;
                 //LIST
@@ -272,6 +275,7 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
+                        return;
                     }
 
                     break;
@@ -297,6 +301,7 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));    
+                        return;
                     }
                     break;
                 //GET CONTROL SYSTEM VERSION
@@ -316,6 +321,7 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
+                        return;
                     }
                     break;
                 default:
