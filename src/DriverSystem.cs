@@ -191,10 +191,9 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
-                        return;
 
                     }
-                    break;
+                    return;
                 //Self Destruct
                 case 4:
                     if (interceptors.TryGetValue(missile, out value))
@@ -211,9 +210,8 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
-                        return;
                     }
-                    break;
+                    return;
                 //LIST
                 case 5:
                     Log("SS", "Sending Interceptor List to MDSCSS");
@@ -275,10 +273,9 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
-                        return;
                     }
 
-                    break;
+                    return;
                 //LAUNCH SITE
                 case 7:
                     if (interceptors.TryGetValue(missile, out value))
@@ -301,9 +298,8 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));    
-                        return;
                     }
-                    break;
+                    return;
                 //GET CONTROL SYSTEM VERSION
                 case 8:
                     Log(missile, "Sending Control System Version to MDSCSS");
@@ -321,9 +317,8 @@ namespace MDSharp
                     {
                         Log(missile, "Error: Invalid Interceptor ID");
                         this.Send(handler, command, 2, missile, Encoding.UTF8.GetBytes(""));
-                        return;
                     }
-                    break;
+                    return;
                 default:
                     break;
             }
