@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Threading;
 using System.Windows;
@@ -234,16 +235,15 @@ namespace MDSharp
         public string[] getScenarioText()
         {
             // Hand-built JSON fragment for one entry, with leading tabs for nesting inside the
-            // scenario file. Numbers go through the current culture's ToString, so a comma decimal
-            // separator would give invalid JSON. The identifier is not escaped.
+            // scenario file. Numbers are written in the invariant culture. The identifier is not escaped.
             string[] lines =
             {
                     "			{ ",
                     "				\"ID\": \"" + identifier + "\",",
                     "				\"Position\": {",
-                    "					\"x\": " + Position.x + ",",
-                    "					\"y\": " + Position.y + ",",
-                    "					\"z\": " + Position.z,
+                    "					\"x\": " + Position.x.ToString(CultureInfo.InvariantCulture) + ",",
+                    "					\"y\": " + Position.y.ToString(CultureInfo.InvariantCulture) + ",",
+                    "					\"z\": " + Position.z.ToString(CultureInfo.InvariantCulture),
                     "				}",
                     "			}",
                     };

@@ -52,6 +52,7 @@ namespace MDSharp
 		{
 			Console.WriteLine("Start()");
 			
+			continueAccept = true;
 			StartListening();
 			
 			// Fires at once, then every 1000 ms; Stop passes -1 to halt it.
@@ -99,10 +100,6 @@ namespace MDSharp
 		
 		private void AcceptCallback(IAsyncResult ar)
 		{
-			// Set here rather than in Start, so a Stop that comes before a client connects is
-			// overwritten.
-			continueAccept = true;
-			
 			Socket listener = (Socket) ar.AsyncState;
 			// The loop below runs on the accept callback thread and blocks it until the peer
 			// closes or Receive fails.
@@ -148,20 +145,14 @@ namespace MDSharp
 		{
 			Socket handler = state.workSocket;
 			
-			// Shift input to buffer
-			if (messageIndex + bytesRead < 1024)
-			{
-				Array.Copy(state.buffer, 0, message, messageIndex, bytesRead);
-				messageIndex += bytesRead;
-			}
-			else {
-				// When the 1024-byte message buffer is full, the overflowing bytes are dropped.
-				Array.Copy(state.buffer, 0, message, messageIndex, 1024 - messageIndex);
-				messageIndex += 1024 - messageIndex;
-			}
+			// Shift input to buffer, growing it when a frame is longer than it
+			if (messageIndex + bytesRead > message.Length)
+				Array.Resize(ref message, messageIndex + bytesRead);
+			Array.Copy(state.buffer, 0, message, messageIndex, bytesRead);
+			messageIndex += bytesRead;
 			
-			// To leave early, we must have at least the minimum request
-			if (messageIndex >= 5) {
+			// Handle each whole frame; to leave early, we must have at least the minimum request
+			while (messageIndex >= 5) {
 				
 				// Get command
 				byte[] intbuffer = new byte[] {0,0,0, message[0]};
@@ -190,14 +181,13 @@ namespace MDSharp
 					
 					// Remove extra off end
 					Array.Copy(message, length + 5, message, 0, messageIndex - (length + 5));
-					// Only one frame is handled per call, so a second complete frame left in the
-					// buffer waits until more bytes arrive.
 					messageIndex -= (length + 5);
 					
 					ProcessMessage(handler, command, missileName, buffer);
 				}
 				else {
 					Log("Socket", "Buffer Too Small");
+					break;
 				}
 				
 			}
@@ -220,7 +210,6 @@ namespace MDSharp
 			Array.Copy(System.Text.Encoding.UTF8.GetBytes(missile.ToCharArray()), 0, sBuffer, 1, 2);
 			
 			sbyte val = SByte.Parse(retval.ToString());
-			Byte.Parse(retval.ToString());
 			
 			sBuffer[3] = (byte) val;
 			

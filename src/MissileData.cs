@@ -28,8 +28,7 @@ namespace MDSharp
 		public event PropertyChangedEventHandler PropertyChanged;
 		
 		protected void NotifyPropertyChanged(String info) {
-			if (PropertyChanged != null)
-				PropertyChanged(this, new PropertyChangedEventArgs(info));
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(info));
 		}
 		
 		protected MissileData() {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace MDSharp
 {	
@@ -314,8 +315,7 @@ namespace MDSharp
 		}
 		
 		/// <summary>
-		/// Builds JSON text by hand; the numbers use the current culture, so a comma decimal
-		/// separator would break the output.
+		/// Builds JSON text by hand; the numbers use the invariant culture.
 		/// </summary>
 		public String[] getScenarioText() {
 			String[] retval = {
@@ -324,16 +324,16 @@ namespace MDSharp
 				"\t\t\t\t\"ID\": \"" + identifier + "\",",
 				"\t\t\t\t\"Position\": {",
 				
-				"\t\t\t\t\t\"x\": " + Position.x + ",",
-				"\t\t\t\t\t\"y\": " + Position.y + ",",
-				"\t\t\t\t\t\"z\": " + Position.z,
+				"\t\t\t\t\t\"x\": " + Position.x.ToString(CultureInfo.InvariantCulture) + ",",
+				"\t\t\t\t\t\"y\": " + Position.y.ToString(CultureInfo.InvariantCulture) + ",",
+				"\t\t\t\t\t\"z\": " + Position.z.ToString(CultureInfo.InvariantCulture),
 				
 				"\t\t\t\t},",
 				"\t\t\t\t\"Velocity\": {",
 				
-				"\t\t\t\t\t\"x\": " + Velocity.x + ",",
-				"\t\t\t\t\t\"y\": " + Velocity.y + ",",
-				"\t\t\t\t\t\"z\": " + Velocity.z,
+				"\t\t\t\t\t\"x\": " + Velocity.x.ToString(CultureInfo.InvariantCulture) + ",",
+				"\t\t\t\t\t\"y\": " + Velocity.y.ToString(CultureInfo.InvariantCulture) + ",",
+				"\t\t\t\t\t\"z\": " + Velocity.z.ToString(CultureInfo.InvariantCulture),
 
 				"\t\t\t\t}",
 				"\t\t\t}"
@@ -376,10 +376,10 @@ namespace MDSharp
 				
 				lock(dataLock) {
 
+					applied_thrust = value;
+					
 					// Check for activation
 					NotifyPropertyChanged("Acceleration");
-					
-					applied_thrust = value;
 				}
 			}
 		}

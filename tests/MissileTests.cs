@@ -1,3 +1,4 @@
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -9,6 +10,11 @@ namespace MDSharp.Tests
         [Fact]
         public void ScenarioTextParsesIntoTheFieldsLoadScenarioReads()
         {
+            // A culture with a comma decimal separator must still give JSON numbers.
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+
             JObject interceptor = JObject.Parse(string.Join("\n", new InterceptorData("B9", 12.5, -3.25, 7).getScenarioText()));
             Assert.Equal("B9", interceptor["ID"].ToString());
             Assert.Equal(12.5, (double)interceptor["Position"]["x"]);
