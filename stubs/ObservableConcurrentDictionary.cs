@@ -15,10 +15,6 @@ namespace System.Collections.Concurrent
 		public event NotifyCollectionChangedEventHandler CollectionChanged;
 		public event PropertyChangedEventHandler PropertyChanged;
 		
-		public ObservableConcurrentDictionary()
-		{
-		}
-		
 		// A key that is already there is left as it is, without an exception.
 		public void Add(TKey key, TValue value)
 		{
@@ -66,14 +62,10 @@ namespace System.Collections.Concurrent
 		
 		private void NotifyObserversOfChange()
 		{
-			if (CollectionChanged != null)
-				CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-			
-			if (PropertyChanged != null) {
-				PropertyChanged(this, new PropertyChangedEventArgs("Count"));
-				PropertyChanged(this, new PropertyChangedEventArgs("Keys"));
-				PropertyChanged(this, new PropertyChangedEventArgs("Values"));
-			}
+			CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Count"));
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Keys"));
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Values"));
 		}
 	}
 }
