@@ -113,33 +113,31 @@ namespace MDSharp
                             triplet p_thrust = new triplet(0, 0, 0);
                             triplet n_thrust = new triplet(0, 0, 0);
 
-                            byte[] bytes = buffer;
+                            Array.Reverse(buffer, 0, 4);
+                            Array.Reverse(buffer, 4, 4);
+                            Array.Reverse(buffer, 8, 4);
+                            Array.Reverse(buffer, 12, 4);
+                            Array.Reverse(buffer, 16, 4);
+                            Array.Reverse(buffer, 20, 4);
+                            Array.Reverse(buffer, 24, 4);
+                            Array.Reverse(buffer, 28, 4);
+                            Array.Reverse(buffer, 32, 4);
+                            Array.Reverse(buffer, 36, 4);
+                            Array.Reverse(buffer, 40, 4);
+                            Array.Reverse(buffer, 44, 4);
 
-                            Array.Reverse(bytes, 0, 4);
-                            Array.Reverse(bytes, 4, 4);
-                            Array.Reverse(bytes, 8, 4);
-                            Array.Reverse(bytes, 12, 4);
-                            Array.Reverse(bytes, 16, 4);
-                            Array.Reverse(bytes, 20, 4);
-                            Array.Reverse(bytes, 24, 4);
-                            Array.Reverse(bytes, 28, 4);
-                            Array.Reverse(bytes, 32, 4);
-                            Array.Reverse(bytes, 36, 4);
-                            Array.Reverse(bytes, 40, 4);
-                            Array.Reverse(bytes, 44, 4);
-
-                            p_time.x = BitConverter.ToInt32(bytes, 0);
-                            n_time.x = BitConverter.ToInt32(bytes, 4);
-                            p_time.y = BitConverter.ToInt32(bytes, 8);
-                            n_time.y = BitConverter.ToInt32(bytes, 12);
-                            p_time.z = BitConverter.ToInt32(bytes, 16);
-                            n_time.z = BitConverter.ToInt32(bytes, 20);
-                            p_thrust.x = BitConverter.ToInt32(bytes, 24);
-                            n_thrust.x = BitConverter.ToInt32(bytes, 28);
-                            p_thrust.y = BitConverter.ToInt32(bytes, 32);
-                            n_thrust.y = BitConverter.ToInt32(bytes, 36);
-                            p_thrust.z = BitConverter.ToInt32(bytes, 40);
-                            n_thrust.z = BitConverter.ToInt32(bytes, 44);
+                            p_time.x = BitConverter.ToInt32(buffer, 0);
+                            n_time.x = BitConverter.ToInt32(buffer, 4);
+                            p_time.y = BitConverter.ToInt32(buffer, 8);
+                            n_time.y = BitConverter.ToInt32(buffer, 12);
+                            p_time.z = BitConverter.ToInt32(buffer, 16);
+                            n_time.z = BitConverter.ToInt32(buffer, 20);
+                            p_thrust.x = BitConverter.ToInt32(buffer, 24);
+                            n_thrust.x = BitConverter.ToInt32(buffer, 28);
+                            p_thrust.y = BitConverter.ToInt32(buffer, 32);
+                            n_thrust.y = BitConverter.ToInt32(buffer, 36);
+                            p_thrust.z = BitConverter.ToInt32(buffer, 40);
+                            n_thrust.z = BitConverter.ToInt32(buffer, 44);
 
                             value.Positive_Time = p_time;
                             value.Negative_Time = n_time;

@@ -42,7 +42,7 @@ namespace MDSharp
 			this.threats = threats;
 			// The timer is created stopped; Start arms it, so Routine never runs before the
 			// listener is set up.
-			this.timer = new Timer((Routine));
+			this.timer = new Timer(Routine);
 			this.log = text;
 			this.message = new byte[1024];
 			messageIndex = 0;
@@ -115,7 +115,7 @@ namespace MDSharp
 				int bytesRead = 0;
 				
 				try {
-					bytesRead = handler.Receive(state.buffer, 0, 1024, 0); // Read all
+					bytesRead = handler.Receive(state.buffer, 0, StateObject.BufferSize, 0); // Read all
 				}
 				catch(Exception e) {
 					this.Log("Error", e.ToString());
@@ -204,10 +204,9 @@ namespace MDSharp
 			
 			// Parsing through a string throws for commands outside 0..255 instead of truncating
 			// them.
-			byte msgBuffer = Byte.Parse(command.ToString());
-			sBuffer[0] = (msgBuffer);
+			sBuffer[0] = Byte.Parse(command.ToString());
 			
-			Array.Copy(System.Text.Encoding.UTF8.GetBytes(missile.ToCharArray()), 0, sBuffer, 1, 2);
+			Array.Copy(System.Text.Encoding.UTF8.GetBytes(missile), 0, sBuffer, 1, 2);
 			
 			sbyte val = SByte.Parse(retval.ToString());
 			

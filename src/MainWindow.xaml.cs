@@ -398,7 +398,7 @@ namespace MDSharp
                 else
                 {
                     // Try to create the directory.
-                    DirectoryInfo di = Directory.CreateDirectory(path);
+                    Directory.CreateDirectory(path);
                     Console.WriteLine("The Scenario directory was created successfully at {0}.", Directory.GetCreationTime(path));
                 }
                 return true;

@@ -71,14 +71,11 @@ namespace MDSharp
 						if (data.Safety_Active) {
 							
 							if (buffer.Length == 4) {
-								// This reverses the caller's buffer in place, since b is the same
-								// array.
-								var b = buffer;
-								
+								// This reverses the caller's buffer in place.
 								if (BitConverter.IsLittleEndian)
-									Array.Reverse(b);
+									Array.Reverse(buffer);
 								
-								int val = BitConverter.ToInt32(b, 0);
+								int val = BitConverter.ToInt32(buffer, 0);
 								
 								// Strictly greater, so a repeated value is rejected; e.g. after 7,
 								// only 8 or more is accepted.
