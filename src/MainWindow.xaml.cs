@@ -211,8 +211,8 @@ namespace MDSharp
                     // key. The letter replaces the first character of the old name, and the rest
                     // of the name is kept.
                     interceptors.Remove(data.Name);
-                    String tempString = addInterceptorWindow.missileType + data.Name.Substring(1);
-                    interceptors.Add(tempString, new InterceptorData(tempString, addInterceptorWindow.x, addInterceptorWindow.y, addInterceptorWindow.z));
+                    String newName = addInterceptorWindow.missileType + data.Name.Substring(1);
+                    interceptors.Add(newName, new InterceptorData(newName, addInterceptorWindow.x, addInterceptorWindow.y, addInterceptorWindow.z));
                 }
                 else if (addInterceptorWindow.status.Equals("Random"))
                 {
@@ -246,8 +246,8 @@ namespace MDSharp
                 if (addThreatWindow.status.Equals("save"))
                 {
                     threats.Remove(data.Name);
-                    String tempString = addThreatWindow.missileType +  data.Name.Substring(1);
-                    threats.Add(tempString, new ThreatData(tempString, addThreatWindow.x, addThreatWindow.y, addThreatWindow.z, 
+                    String newName = addThreatWindow.missileType +  data.Name.Substring(1);
+                    threats.Add(newName, new ThreatData(newName, addThreatWindow.x, addThreatWindow.y, addThreatWindow.z, 
                                                             addThreatWindow.xVel, addThreatWindow.yVel, addThreatWindow.zVel));
                 }
                 else if (addThreatWindow.status.Equals("Random"))
@@ -338,9 +338,9 @@ namespace MDSharp
                     // back.
                     for (int i = 0; i < jarray.Count; i++)
                     {
-                        JObject x = (JObject)jarray[i];
-                        interceptors.Add(x["ID"].ToString(), new InterceptorData(x["ID"].ToString(), (double)x["Position"]["x"],
-                                                                              (double)x["Position"]["y"], (double)x["Position"]["z"]));
+                        JObject entry = (JObject)jarray[i];
+                        interceptors.Add(entry["ID"].ToString(), new InterceptorData(entry["ID"].ToString(), (double)entry["Position"]["x"],
+                                                                              (double)entry["Position"]["y"], (double)entry["Position"]["z"]));
                     }
 
                     jarray = (JArray)(scenario["threats"]);
@@ -348,10 +348,10 @@ namespace MDSharp
                         threats.Remove(key);
                     for (int i = 0; i < jarray.Count; i++)
                     {
-                        JObject x = (JObject)jarray[i];
-                        threats.Add(x["ID"].ToString(), new ThreatData(x["ID"].ToString(), (double)x["Position"]["x"],
-                                                                        (double)x["Position"]["y"], (double)x["Position"]["z"],
-                                                                        (double)x["Velocity"]["x"], (double)x["Velocity"]["y"], (double)x["Velocity"]["z"]));
+                        JObject entry = (JObject)jarray[i];
+                        threats.Add(entry["ID"].ToString(), new ThreatData(entry["ID"].ToString(), (double)entry["Position"]["x"],
+                                                                        (double)entry["Position"]["y"], (double)entry["Position"]["z"],
+                                                                        (double)entry["Velocity"]["x"], (double)entry["Velocity"]["y"], (double)entry["Velocity"]["z"]));
                     }
                     sr.Close();
                 }

@@ -12,14 +12,14 @@ namespace MDSharp
 	public class TrackingSystem : MDS_Subsystem
 	{
 		
-		private String tracking_version;
+		private String version_request_log;
 		
 		public TrackingSystem(InterceptorCollection interceptors, ThreatCollection threats, StringBuilder text) : base(interceptors, threats, text) {
 			
 			this.name = "Tracking";
 			this.listenPort = 27017;
 			
-			this.tracking_version = "Sending Tracking Subsystem Version to MDSCSS";
+			this.version_request_log = "Sending Tracking Subsystem Version to MDSCSS";
 			
 			Log("SS", "Tracking Subsystem Message Constructor Call");
 		}
@@ -109,7 +109,7 @@ namespace MDSharp
 					
 				case 6 :
 					
-					Log("SS", this.tracking_version);
+					Log("SS", this.version_request_log);
 					
 					this.Send(handler, command, 0, missile, Encoding.UTF8.GetBytes("Tracking Subsystem Version 0.4"));
 					return;
